@@ -1,0 +1,12 @@
+namespace Zentevik.GALNENIA.SpeechExec.SmartKeyLicenseTool
+{
+    /// <summary>
+    /// The job named by the second command-line argument.
+    /// </summary>
+    public enum enAppMode
+    {
+        Download,
+        Upload,
+        Get
+    }
+}
