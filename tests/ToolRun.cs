@@ -54,7 +54,7 @@ namespace SmartKeyLicenseTool.Tests
             {
                 timer.Tick += ( s, e ) =>
                 {
-                    foreach( Form form in new List<Form>( Application.OpenForms.Cast<Form>() ) )
+                    foreach( Form form in Application.OpenForms.Cast<Form>().ToList() )
                     {
                         if( !form.Visible )
                             continue;
