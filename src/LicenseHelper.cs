@@ -296,8 +296,12 @@ namespace Zentevik.GALNENIA.SpeechExec.SmartKeyLicenseTool
                             // The child handle is closed before its deletion.
                             hExecKey.Close();
                             hZentevikSpeechKey.DeleteSubKey( "GALNENIA.SpeechExec.D" );
-                            hZentevikSpeechKey.Close();
                         }
+                        else if( hExecKey != null )
+                        {
+                            hExecKey.Close();
+                        }
+                        hZentevikSpeechKey.Close();
                     }
                 }
             }
