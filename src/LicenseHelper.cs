@@ -126,17 +126,16 @@ namespace Zentevik.GALNENIA.SpeechExec.SmartKeyLicenseTool
         }
 
         // ---------------------------------------------------------------
-        private void GetUsageData( DongleLicenseId licenseType, string sComputerName )
+        private void WriteUsageData( DongleLicenseId licenseType, string sComputerName )
         {
             try
             {
-                string _strLogData = DateTime.Now.ToString( @"yyyy-MM-dd HH:mm:ss.fff" ) + "   " + licenseType.ToString() + "   " + sComputerName;
+                string strLogData = DateTime.Now.ToString( @"yyyy-MM-dd HH:mm:ss.fff" ) + "   " + licenseType.ToString() + "   " + sComputerName;
 
                 // Opened in append mode; the file is created if it does not exist.
-                StreamWriter  _usageDataWriter = new StreamWriter( USAGE_DATA_PATH, true, Encoding.UTF8 );
-                byte[] _arrData = Encoding.UTF8.GetBytes( _strLogData );
-                _usageDataWriter.WriteLine( Convert.ToBase64String( _arrData ) );
-                _usageDataWriter.Close();
+                StreamWriter usageDataWriter = new StreamWriter( USAGE_DATA_PATH, true, Encoding.UTF8 );
+                usageDataWriter.WriteLine( Convert.ToBase64String( Encoding.UTF8.GetBytes( strLogData ) ) );
+                usageDataWriter.Close();
             }
             catch 
             { 
@@ -190,7 +189,7 @@ namespace Zentevik.GALNENIA.SpeechExec.SmartKeyLicenseTool
                 {
                     // Logged before the transfer, so an entry is written even when the download
                     // then fails.
-                    GetUsageData( m_appType, System.Environment.MachineName.ToUpper() );
+                    WriteUsageData( m_appType, System.Environment.MachineName.ToUpper() );
 
                     m_dongleLicMan.DownloadLicense( m_appType, true );
                     requestLicense();
@@ -206,7 +205,7 @@ namespace Zentevik.GALNENIA.SpeechExec.SmartKeyLicenseTool
             {
                 try
                 {
-                    GetUsageData( m_appType, System.Environment.MachineName.ToUpper() );
+                    WriteUsageData( m_appType, System.Environment.MachineName.ToUpper() );
 
                     m_dongleLicMan.DownloadLicense( m_appType, false );
                     requestLicense();
