@@ -1,7 +1,7 @@
 namespace Zentevik.GALNENIA.SpeechExec.SmartKeyLicenseTool
 {
     /// <summary>
-    /// The job named by the second command-line argument.
+    /// The mode named by the second command-line argument.
     /// </summary>
     public enum enAppMode
     {
